@@ -279,12 +279,11 @@ public class Player : MonoBehaviour
             return;
         }
 
-        // The -10 z offset keeps the camera in front of the 2D scene.
-        cameraTransform.position = _transform.position + new Vector3(0,0,-10);
-        
-        
-
-        UIManager.Instance.setSpecialPowerText((int)specialPowerValue);
+        if (isMyPlayer) {
+            // The -10 z offset keeps the camera in front of the 2D scene.
+            cameraTransform.position = _transform.position + new Vector3(0,0,-10);
+            UIManager.Instance.setSpecialPowerText((int)specialPowerValue);
+        }
 
         // Each power-up lasts SPECIAL_MODE_TIME ms on its own stopwatch. When one expires, the
         // aura falls back to another power-up that is still running, or is cleared.
@@ -304,10 +303,10 @@ public class Player : MonoBehaviour
                 specialAttackStopWatch = null;
                 this.transform.localScale = baseScale;
                 // Index 0 is the head, so the tail parts are 1 to TAIL_LENGTH. Each part is shrunk
-                // by 2/15 per step: with tailScale 1.4, part 1 gets about 1.267 and part 6 gets
-                // 0.6.
+                // by 2/15 per step, as addTailParts sized it: with tailScale 1.4, part 1 gets 1.4
+                // and part 6 gets about 0.733.
                 for (int i = 1; i <= TAIL_LENGTH; i++) {
-                    bodyParts[i].myTransform.localScale = new Vector3(tailScale.x-i*2/15f, tailScale.y-i*2/15f, tailScale.z-i*2/15f); 
+                    bodyParts[i].myTransform.localScale = new Vector3(tailScale.x-(i-1)*2/15f, tailScale.y-(i-1)*2/15f, tailScale.z-(i-1)*2/15f); 
                 }
             }
         }
@@ -595,8 +594,8 @@ public class Player : MonoBehaviour
             this.transform.localScale = bigScale;
             for (int i = 1; i <= TAIL_LENGTH; i++) {
                 // Tail parts grow by the same amount as the body (bigScale minus baseScale). For
-                // TANK, part 1 becomes 2 - 1.5 + 1.6 - 0.133, about 1.967.
-                bodyParts[i].myTransform.localScale = new Vector3(bigScale.x-baseScale.x+tailScale.x-i*2/15f, bigScale.y-baseScale.y+tailScale.y-i*2/15f, bigScale.z-baseScale.z+tailScale.z-i*2/15f); 
+                // TANK, part 1 becomes 2 - 1.5 + 1.6 = 2.1.
+                bodyParts[i].myTransform.localScale = new Vector3(bigScale.x-baseScale.x+tailScale.x-(i-1)*2/15f, bigScale.y-baseScale.y+tailScale.y-(i-1)*2/15f, bigScale.z-baseScale.z+tailScale.z-(i-1)*2/15f); 
             }
         }
         else if (collision.CompareTag("SkillPowerup")) {
@@ -1123,9 +1122,7 @@ public class Player : MonoBehaviour
             speed = IN_EGG_SPEED;    
         }
         else {
-            // This sets MAX_SPEED. Update sets BASE_SPEED again on the next frame in which neither
-            // special mode nor the skill power-up is active.
-            speed = MAX_SPEED;    
+            speed = BASE_SPEED;    
         }
 
         if (characterType.Equals(CharacterType.GHOST)) {

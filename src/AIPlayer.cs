@@ -1,0 +1,10 @@
+/// <summary>
+/// Another player of the arena.
+/// </summary>
+public class AIPlayer : Player
+{
+    protected void Awake()
+    {
+        isMyPlayer = false;
+    }
+}

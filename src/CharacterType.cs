@@ -1,0 +1,8 @@
+public enum CharacterType
+{
+    SCOUT,
+    SOLDIER,
+    TANK,
+    CLUSTER,
+    GHOST
+}

@@ -1,0 +1,6 @@
+public enum CollectableType
+{
+    ATTACK,
+    LIFE,
+    SKILL
+}

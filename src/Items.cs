@@ -1,0 +1,7 @@
+public class Items
+{
+    /// <summary>
+    /// The best score so far.
+    /// </summary>
+    public static int bestScore;
+}

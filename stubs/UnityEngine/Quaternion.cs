@@ -1,0 +1,8 @@
+// A plain stand-in for the Unity engine, written from this project's calls: no rendering, scenes or physics world.
+namespace UnityEngine
+{
+    public struct Quaternion
+    {
+        public static readonly Quaternion identity = new Quaternion();
+    }
+}

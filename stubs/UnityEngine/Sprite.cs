@@ -1,0 +1,7 @@
+// A plain stand-in for the Unity engine, written from this project's calls: no rendering, scenes or physics world.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+    }
+}
