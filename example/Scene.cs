@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// </summary>
 public class Scene
 {
-    public static readonly string[] CollectableTags = { "Life", "Skill", "Attack", "LifePowerup", "AttackPowerup", "SkillPowerup" };
+    private static readonly string[] CollectableTags = { "Life", "Skill", "Attack", "LifePowerup", "AttackPowerup", "SkillPowerup" };
 
     public readonly List<GameObject> objects = new List<GameObject>();
     public readonly List<GameObject> collectables = new List<GameObject>();
@@ -120,7 +120,7 @@ public class Scene
         return player;
     }
 
-    public void send(string methodName, object value = null) {
+    private void send(string methodName, object value = null) {
         objects.ForEach(gameObject => gameObject.SendMessage(methodName, value));
     }
 

@@ -51,8 +51,7 @@ public class GameManager : MonoBehaviour
         var position = Vector3.zero;
         for (int i = 0; i < tries; i++) {
             position = new Vector3(UnityEngine.Random.Range(0f, 100f), UnityEngine.Random.Range(0f, 100f), 0);
-            var candidate = position;
-            if (!players.Any(player => player.bodyParts != null && player.bodyParts.Any(part => (part.myTransform.position - candidate).magnitude < clearance))) {
+            if (!players.Any(player => player.bodyParts != null && player.bodyParts.Any(part => (part.myTransform.position - position).magnitude < clearance))) {
                 break;
             }
         }
