@@ -11,9 +11,9 @@ public class Scene
 {
     private static readonly string[] CollectableTags = { "Life", "Skill", "Attack", "LifePowerup", "AttackPowerup", "SkillPowerup" };
 
-    public readonly List<GameObject> objects = new List<GameObject>();
+    private readonly List<GameObject> objects = new List<GameObject>();
+    private GameManager gameManager;
     public readonly List<GameObject> collectables = new List<GameObject>();
-    public GameManager gameManager;
     public UIManager uiManager;
     public Player player;
     public Egg egg;

@@ -40,7 +40,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null)
         {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-            foreach (var behaviour in components.OfType<MonoBehaviour>().ToList()) {
+            foreach (var behaviour in components.OfType<MonoBehaviour>()) {
                 var method = behaviour.GetType().GetMethod(methodName, flags);
                 if (method != null) {
                     method.Invoke(behaviour, method.GetParameters().Length == 0 ? null : new[] { value });
@@ -58,8 +58,8 @@ namespace UnityEngine
                 copy.components.Add(componentCopy);
             }
             copy.transform = copy.GetComponent<Transform>();
-            copy.transform.ClearChildren();
-            foreach (var child in transform.Children) {
+            copy.transform.children = new List<Transform>();
+            foreach (var child in transform.children) {
                 child.gameObject.Copy().transform.SetParent(copy.transform);
             }
             return copy;

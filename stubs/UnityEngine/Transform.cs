@@ -7,14 +7,12 @@ namespace UnityEngine
     /// <summary>World positions only: a parent does not move, turn or scale its children.</summary>
     public class Transform : Component
     {
-        private List<Transform> children = new List<Transform>();
+        internal List<Transform> children = new List<Transform>();
 
         public Vector3 position;
         public Vector3 localScale = new Vector3(1, 1, 1);
         public Vector3 eulerAngles;
         public Transform parent { get; private set; }
-
-        internal IEnumerable<Transform> Children => children.ToList();
 
         public void SetParent(Transform newParent)
         {
@@ -31,11 +29,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        internal void ClearChildren()
-        {
-            children = new List<Transform>();
         }
     }
 }
