@@ -158,7 +158,7 @@ public class Player : MonoBehaviour
         isInSpecialSkillMode = false;
         
         if (isMyPlayer) {
-            isInSpecialMode = false;
+            goBackFromSpecialMode();
         }
         
         _transform.position = GameManager.Instance.getARandomEmptyPosition(1,3);
@@ -179,6 +179,11 @@ public class Player : MonoBehaviour
             BASE_SPEED = 48;
             MAX_SPEED = 80;
             this.TAIL_LENGTH = 6;
+            tailScale = new Vector3(1f, 1f, 1f);
+
+            baseScale = new Vector3(1f, 1f, 1f);
+            bigScale = new Vector3(1f, 1f, 1f);
+            this.transform.localScale = baseScale;
         }
         else if (characterType.Equals(CharacterType.GHOST)) {
             attack = 3;

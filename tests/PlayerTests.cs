@@ -223,6 +223,14 @@ public class PlayerTests
         Assert.Equal(1f, player.bodyParts[1].spriteRenderer.color.a);
         Assert.True(other.bodyParts[1].spriteRenderer.enabled);
         Assert.True(other.nameTxt.gameObject.activeSelf);
+
+        // Dying in special mode: the next round starts solid and fully seen.
+        player.goToSpecialMode();
+        player.decreaseLife(10);
+        UIManager.Instance.selectedCharacterType = CharacterType.SOLDIER;
+        GameManager.Instance.StartGame();
+        Assert.False(player.GetComponent<CircleCollider2D>().isTrigger);
+        Assert.Equal(1f, player.GetComponent<SpriteRenderer>().color.a);
     }
 
     [Fact]
@@ -320,7 +328,7 @@ public class PlayerTests
 
     [Fact]
     public void DeathEndsTheRoundWithTheEndPanelAndStartGameStartsTheNext() {
-        var scene = start(CharacterType.TANK);
+        var scene = start(CharacterType.TANK, 3);
         var player = scene.player;
         Items.bestScore = 0;
         set(player, "score", 30);
@@ -341,6 +349,11 @@ public class PlayerTests
         Assert.Equal("0", scene.uiManager.scoreText.text);
         Assert.Equal("5", scene.uiManager.lifePowerText.text);
         Assert.True(scene.uiManager.inGamePanel.activeSelf);
+        // The SCOUT of the first round comes back as a CLUSTER, with the CLUSTER's sizes.
+        var cluster = GameManager.Instance.players[1];
+        Assert.Same(cluster.clusterSprite, cluster.GetComponent<SpriteRenderer>().sprite);
+        Assert.Equal(1f, cluster.transform.localScale.x);
+        Assert.Equal(1f, tailScale(cluster, 1), 3);
 
         player.decreaseLife(10);
         Assert.InRange(int.Parse(scene.uiManager.endPanelTexts[2].text), 20, 79);
