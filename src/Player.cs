@@ -415,7 +415,7 @@ public class Player : MonoBehaviour
         if (!isInSpecialLifeMode && GameManager.Instance.isAnEggFiring()) {
 
             var nearbyCollidersList =  new List<List<MapItem>>();
-            CollisionMap.Instance.GetNearbyBullets((Vector2) _transform.position, nearbyCollidersList, 2);
+            CollisionMap.Instance.GetNearbyBullets(_transform.position, nearbyCollidersList, 2);
 
             if (nearbyCollidersList.Count >= 1) {
 
@@ -536,7 +536,7 @@ public class Player : MonoBehaviour
                 return;
             }
             else {
-                collision.gameObject.GetComponent<Egg>().aPlayerEnteringEgg();
+                egg.aPlayerEnteringEgg();
                 isInEgg = true;
                 speed = IN_EGG_SPEED;
             }
@@ -557,7 +557,7 @@ public class Player : MonoBehaviour
                                         UIManager.Instance.setScoreText(score);
                                     }
                                     
-                                    collision.gameObject.transform.parent.gameObject.GetComponent<Egg>().AssignToPlayer(this);
+                                    egg.AssignToPlayer(this);
                                     eggValue++;
                                     isInEgg = false;
                             
@@ -955,7 +955,6 @@ public class Player : MonoBehaviour
         bool reachedEnd = false;
         for (int i = 0; i < numSegs; i++)
         {
-            TailPart thisSeg = bodyParts[i];
             bool beyondhead = false;
 
             if (i == 0)
@@ -985,7 +984,6 @@ public class Player : MonoBehaviour
                     beyondhead = true;
                     remainingDist -= dist.magnitude;
 
-                    Vector2 oldPos = bodyParts[i].Position;
                     bodyParts[i].Position = currentDir.position;
 
                     if (currentDir.nextPoint == null)
@@ -1009,7 +1007,6 @@ public class Player : MonoBehaviour
                     }
                     else
                     {
-                        Vector2 oldPos = bodyParts[i].Position;
                         bodyParts[i].Position = lastSeg + (dist.normalized * remainingDist);
                     }
                 }
