@@ -399,11 +399,11 @@ public class Player : MonoBehaviour
         
         
         // A return value of 1 or 2 is worth one point; 2 also counts toward spermValue.
-        var returnType = GameManager.Instance.attackNearByTails(this);
-        if (returnType==1 || returnType==2) {
+        var attackResult = GameManager.Instance.attackNearByTails(this);
+        if (attackResult==1 || attackResult==2) {
             this.score++;
             UIManager.Instance.setScoreText(score);
-            if (returnType == 2) {
+            if (attackResult == 2) {
                 spermValue++;
             }
         }
@@ -414,19 +414,19 @@ public class Player : MonoBehaviour
         // frame.
         if (!isInSpecialLifeMode && GameManager.Instance.isAnEggFiring()) {
 
-            var nearbyCollidersList =  new List<List<MapItem>>();
-            CollisionMap.Instance.GetNearbyBullets(_transform.position, nearbyCollidersList, 2);
+            var nearbyBullets =  new List<List<MapItem>>();
+            CollisionMap.Instance.GetNearbyBullets(_transform.position, nearbyBullets, 2);
 
-            if (nearbyCollidersList.Count >= 1) {
+            if (nearbyBullets.Count >= 1) {
 
-                foreach (var collidersList in nearbyCollidersList) {
-                    foreach (var collider in collidersList) {
-                        if (collider.ownerID != GetInstanceID()) {
-                            var part = (Vector2) _transform.position - (Vector2) collider.itemTransform.position;
-                            var xZ = part.x * part.x + part.y * part.y;
+                foreach (var bullets in nearbyBullets) {
+                    foreach (var bullet in bullets) {
+                        if (bullet.ownerID != GetInstanceID()) {
+                            var offset = (Vector2) _transform.position - (Vector2) bullet.itemTransform.position;
+                            var sqrDistance = offset.x * offset.x + offset.y * offset.y;
 
-                            if (xZ <= 1.21f) {
-                                CollisionMap.Instance.removeMapItem(collider);
+                            if (sqrDistance <= 1.21f) {
+                                CollisionMap.Instance.removeMapItem(bullet);
                                 decreaseLife(1);
                                 return;
                             }   
@@ -472,7 +472,7 @@ public class Player : MonoBehaviour
         lastUnreachedTailPart = null;
         targetGameObject = null;
 
-        var addedFoodValue = 1;
+        var currentLevel = 1;
         if (collision.CompareTag("Life")) {
             if (isInEgg) {
                 return;
@@ -481,8 +481,8 @@ public class Player : MonoBehaviour
             GameManager.Instance.MoveCollectableToRandomPosition(collision.gameObject);
 
             // The stat's current whole level picks the growth step in addCollectableToMe.
-            addedFoodValue = Mathf.FloorToInt(life);
-            addCollectableToMe(addedFoodValue,CollectableType.LIFE);
+            currentLevel = Mathf.FloorToInt(life);
+            addCollectableToMe(currentLevel,CollectableType.LIFE);
 
             if (isMyPlayer) {
                 UIManager.Instance.setLifePowerText(life);    
@@ -501,8 +501,8 @@ public class Player : MonoBehaviour
                 this.specialPowerValue = 100;
             }
 
-            addedFoodValue = Mathf.FloorToInt(skill);
-            addCollectableToMe(addedFoodValue,CollectableType.SKILL);
+            currentLevel = Mathf.FloorToInt(skill);
+            addCollectableToMe(currentLevel,CollectableType.SKILL);
 
             if (isMyPlayer) {
                 UIManager.Instance.setSkillPowerText(skill);
@@ -516,8 +516,8 @@ public class Player : MonoBehaviour
             this.score++;
             GameManager.Instance.MoveCollectableToRandomPosition(collision.gameObject);
 
-            addedFoodValue = Mathf.FloorToInt(attack);
-            addCollectableToMe(addedFoodValue,CollectableType.ATTACK);
+            currentLevel = Mathf.FloorToInt(attack);
+            addCollectableToMe(currentLevel,CollectableType.ATTACK);
 
             if (isMyPlayer) {
                 UIManager.Instance.setAttackPowerText(attack);
@@ -946,7 +946,7 @@ public class Player : MonoBehaviour
             snakeDistance = 0.33f;
         }
         
-        Point currentDir = getHead();
+        Point currentPoint = getHead();
         //Pulling Algorithm
 
         Vector2 lastSeg = Vector2.zero;
@@ -962,11 +962,11 @@ public class Player : MonoBehaviour
                 // The head itself is not moved here. If the newest path point lies within one
                 // spacing of it, the walk starts from the next point, so the first tail part keeps
                 // its distance.
-                if ((head.Position - currentDir.position).sqrMagnitude < snakeDistance * snakeDistance)
+                if ((head.Position - currentPoint.position).sqrMagnitude < snakeDistance * snakeDistance)
                 {
-                    if (currentDir.nextPoint != null)
+                    if (currentPoint.nextPoint != null)
                     {
-                        currentDir = currentDir.nextPoint;
+                        currentPoint = currentPoint.nextPoint;
                     }
                 }
             }
@@ -974,7 +974,7 @@ public class Player : MonoBehaviour
             {
 
                 var remainingDist = snakeDistance;
-                Vector2 dist = currentDir.position - lastSeg;
+                Vector2 dist = currentPoint.position - lastSeg;
 
                 // Consumes path points that lie closer than the remaining spacing, subtracting
                 // each hop. For example, with spacing 0.33 and points 0.1 apart it jumps three
@@ -984,17 +984,17 @@ public class Player : MonoBehaviour
                     beyondhead = true;
                     remainingDist -= dist.magnitude;
 
-                    bodyParts[i].Position = currentDir.position;
+                    bodyParts[i].Position = currentPoint.position;
 
-                    if (currentDir.nextPoint == null)
+                    if (currentPoint.nextPoint == null)
                     {
                         reachedEnd = true;
                         break;
                     }
                     else
                     {
-                        currentDir = currentDir.nextPoint;
-                        dist = currentDir.position - bodyParts[i].Position;
+                        currentPoint = currentPoint.nextPoint;
+                        dist = currentPoint.position - bodyParts[i].Position;
                     }
                 }
 
@@ -1024,7 +1024,7 @@ public class Player : MonoBehaviour
 
                 // The point reached by the last part is passed to deletePoint; no part needs
                 // points beyond it in this step.
-                currentPath.deletePoint(currentDir);
+                currentPath.deletePoint(currentPoint);
             }
 
             lastSeg = bodyParts[i].Position;
